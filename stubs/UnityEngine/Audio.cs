@@ -1,5 +1,4 @@
-// Stand-in for Unity's audio (AudioClip, AudioSource, FFTWindow, Audio.AudioMixer): sample data,
-// play state on unscaled time and a plain DFT spectrum; nothing is heard.
+// Stand-in for Unity's audio (AudioClip, AudioSource, FFTWindow, AudioMixer); nothing is heard.
 using System;
 using System.Collections.Generic;
 
