@@ -248,7 +248,7 @@ namespace GliderPlayer
             var levels = Build.Add<LevelsMenuScript>(page,
                 "_backgroundImage", Build.Image("LevelsBackground", page.transform, new Color(0.1f, 0.1f, 0.1f), 0f, 0f, 1000f, 1400f),
                 "_backgroundLinesImage", Build.Image("LevelsLines", page.transform, new Color(1f, 1f, 1f, 0.2f), 0f, 0f, 1000f, 1400f),
-                "_stageColors", new Color[] { new Color32(0, 47, 51, 255), new Color32(0, 51, 0, 255), new Color32(51, 32, 8, 255), new Color32(51, 0, 47, 255), new Color32(51, 0, 0, 255) },
+                "_stageColors", new Color[] { new Color32(0, 234, 255, 255), new Color32(0, 255, 0, 255), new Color32(255, 162, 39, 255), new Color32(255, 0, 237, 255), new Color32(255, 0, 0, 255) },
                 "_stageLocked", locked,
                 "_stageMenuPrefab", Engine.Prefab(GameResources.StageMenu),
                 "_stageProgress", progress,

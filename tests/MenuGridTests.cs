@@ -85,8 +85,7 @@ namespace Tests
             Assert.Equal(answer, Message);
             Assert.Equal(30f, (float)Get(Grid, "_animationTimer"), 0);
             var field = (float[,])Get(Display, "_field");
-            for (int x = 0; x < 9; x++) Assert.Contains(Enumerable.Range(0, 9), y => field[x, y] > 0.9f);
-            Assert.InRange(LitRows().Sum(), 9, 18);
+            for (int x = 0; x < 9; x++) Assert.InRange(Enumerable.Range(0, 9).Count(y => field[x, y] > 0.9f), 1, 2);
         }
     }
 }
