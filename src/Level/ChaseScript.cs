@@ -89,7 +89,6 @@ namespace Assets.Scripts.Level {
                                 _pathIndex++;
                             } else {
                                 _path = null;
-                                _rb.isKinematic = true;
                             }
                         } else {
                             _rb.AddForce(disp.normalized * _force * _pathSpeed);
