@@ -166,6 +166,9 @@ namespace Assets.Scripts.Level
 			bool surveyActive = !Debug.isDebugBuild;
 			if (surveyActive)
 			{
+				ShowMenuOnStart = needToShowMenu;
+				ShowLevelMenuOnStart = needToShowMenu && !BeatGame;
+				Game.Instance.UserSettings.SetLastLevelPlayed(Stage, Level);
 				SurveyScript.ShowSurvey();
 			}
 			else if (needToShowMenu)
