@@ -35,6 +35,8 @@ namespace Tests
             LevelScript.ShowLevelMenuOnStart = false;
             LevelScript.BeatGame = false;
             Everyplay.StopRecording();
+            // The sign-in stand-in keeps reported scores in a static; each test starts signed out.
+            typeof(GooglePlayGames.PlayGamesPlatform).GetProperty("Instance").SetValue(null, null);
             Application.logMessageReceived += OnLog;
         }
 
@@ -72,6 +74,15 @@ namespace Tests
         protected static GameObject Find(string name) { return GamePlayer.Find(name); }
 
         protected static T Find<T>(string name) where T : Component { return Find(name).GetComponent<T>(); }
+
+        protected static string Text(string name) { return Find<TMPro.TMP_Text>(name).text; }
+
+        protected static float Mixer(string name)
+        {
+            float value;
+            Game.Instance.Audio.AudioMixer.GetFloat(name, out value);
+            return value;
+        }
 
         protected static bool Active(string name) { return GameObject.Find(name) != null; }
 

@@ -9,8 +9,6 @@ namespace Tests
     /// <summary>J3: the level select page.</summary>
     public class LevelSelectTests : GameTest
     {
-        private static string Text(string name) { return Find<TextMeshProUGUI>(name).text; }
-
         private static Color Color(string level, string part) { return Find(level).transform.Find(part).GetComponent<Image>().color; }
 
         private static float Fill() { return ((RectTransform)Find("ProgressFill").transform).sizeDelta.x; }

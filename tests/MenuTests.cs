@@ -8,13 +8,6 @@ namespace Tests
     /// <summary>J2: the pause menu, its header buttons and pages, and the quit popup.</summary>
     public class MenuTests : GameTest
     {
-        private static float GameVolume()
-        {
-            float db;
-            Game.Instance.Audio.AudioMixer.GetFloat("GameVolume", out db);
-            return db;
-        }
-
         private static float Y(string name) { return ((RectTransform)Find(name).transform).anchoredPosition.y; }
 
         [Fact]
@@ -27,14 +20,14 @@ namespace Tests
             Assert.False(Active("MainMenu"));
             Assert.True(Active("Level"));
             Assert.Equal(1f, Time.timeScale);
-            Assert.Equal(0f, GameVolume());
+            Assert.Equal(0f, Mixer("GameVolume"));
 
             Engine.PressKey(KeyCode.Escape);
             Wait(0.6f);
             Assert.True(Active("MainMenu"));
             Assert.False(Active("PopupDialog(Clone)"));
             Assert.Equal(0f, Time.timeScale);
-            Assert.Equal(-80f, GameVolume());
+            Assert.Equal(-80f, Mixer("GameVolume"));
             Assert.Equal(0f, Find("GridCamera").transform.localPosition.y, 3);
             Click("PlayButton");
             Wait(0.5f);

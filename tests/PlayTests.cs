@@ -18,24 +18,13 @@ namespace Tests
     {
         protected LevelTest(bool development) : base(development)
         {
-            // The sign-in stand-in keeps reported scores in a static; each test starts signed out.
-            typeof(PlayGamesPlatform).GetProperty("Instance").SetValue(null, null);
         }
 
         protected static LevelScript Level { get { return LevelScript.Instance; } }
 
         protected static WingScript Wing { get { return Level.Wing; } }
 
-        protected static string Text(string name) { return Find<TMP_Text>(name).text; }
-
         protected static AudioSource Source(string name) { return Game.Instance.Audio.GetComponentsInChildren<AudioSource>().First(a => a.name == name); }
-
-        protected static float Mixer(string name)
-        {
-            float value;
-            Game.Instance.Audio.AudioMixer.GetFloat(name, out value);
-            return value;
-        }
 
         protected static void SetTime(float seconds) { typeof(LevelScript).GetProperty("PlayerTime").SetValue(Level, seconds); }
 
