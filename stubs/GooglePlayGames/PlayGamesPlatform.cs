@@ -29,8 +29,6 @@ namespace GooglePlayGames
             callback(true);
         }
 
-        public bool IsAuthenticated() { return _authenticated; }
-
         /// <summary>Keeps the lowest score a board gets (the game's boards rank times).</summary>
         public void ReportScore(long score, string board, Action<bool> callback)
         {

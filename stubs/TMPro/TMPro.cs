@@ -13,12 +13,10 @@ namespace TMPro
         public int linkTextfirstCharacterIndex;
         public int linkTextLength;
         private string _id;
-        private string _text;
 
         internal TMP_LinkInfo(string id, int first)
         {
             _id = id;
-            _text = string.Empty;
             linkTextfirstCharacterIndex = first;
             linkTextLength = 0;
         }
@@ -26,12 +24,9 @@ namespace TMPro
         internal void Close(string visible)
         {
             linkTextLength = visible.Length - linkTextfirstCharacterIndex;
-            _text = visible.Substring(linkTextfirstCharacterIndex);
         }
 
         public string GetLinkID() { return _id ?? string.Empty; }
-
-        public string GetLinkText() { return _text ?? string.Empty; }
     }
 
     public class TMP_TextInfo
@@ -48,8 +43,6 @@ namespace TMPro
         private string _text = string.Empty;
         [NonSerialized]
         private TMP_TextInfo _textInfo;
-
-        public float fontSize { get; set; } = 36f;
 
         /// <summary>Setting the text re-parses its links.</summary>
         public string text

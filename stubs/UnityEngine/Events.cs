@@ -32,11 +32,6 @@ namespace UnityEngine.Events
             if (i >= 0) _listeners.RemoveAt(i);
         }
 
-        public void RemoveAllListeners()
-        {
-            Listeners.Clear();
-        }
-
         /// <summary>A snapshot, so listeners may add or remove listeners while being invoked.</summary>
         protected Delegate[] Snapshot()
         {

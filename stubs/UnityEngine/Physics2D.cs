@@ -86,17 +86,6 @@ namespace UnityEngine
         /// <summary>The body on this object or its nearest parent that has one.</summary>
         public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
 
-        /// <summary>World axis-aligned box around the shape's corners.</summary>
-        public Bounds bounds
-        {
-            get
-            {
-                Vector2 min, max;
-                GetBox(out min, out max);
-                return new Bounds { min = min, max = max };
-            }
-        }
-
         internal abstract Vector2[] GetWorldCorners();
 
         internal void GetBox(out Vector2 min, out Vector2 max)

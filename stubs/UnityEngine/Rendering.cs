@@ -27,9 +27,7 @@ namespace UnityEngine
 
         public void SetPixel(int x, int y, Color color) { _pixels[Index(x, y)] = color; }
 
-        public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
 
-        public void SetPixels(Color[] colors) { Array.Copy(colors, _pixels, Math.Min(colors.Length, _pixels.Length)); }
 
         public void Apply()
         {
@@ -136,13 +134,6 @@ namespace UnityEngine
         }
 
         public int[] GetTriangles(int submesh) { return Copy(_subMeshes[submesh]); }
-
-        /// <summary>Adds submeshes up to the index if needed.</summary>
-        public void SetTriangles(int[] triangles, int submesh)
-        {
-            if (submesh >= subMeshCount) subMeshCount = submesh + 1;
-            _subMeshes[submesh] = Copy(triangles);
-        }
 
         private static T[] Copy<T>(T[] array) { return array == null ? new T[0] : (T[])array.Clone(); }
 
@@ -280,9 +271,6 @@ namespace UnityEngine
     {
         public float fieldOfView { get; set; } = 60f;
         public float aspect { get; set; } = 9f / 16f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
-        public Color backgroundColor { get; set; }
 
         /// <summary>The first enabled camera in the scene (tags are not modelled).</summary>
         public static Camera main { get { return Engine.Live<Camera>().FirstOrDefault(c => c.enabled); } }
@@ -290,8 +278,6 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
     }
 
     public class ParticleSystem : Component

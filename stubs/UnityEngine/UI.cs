@@ -25,7 +25,6 @@ namespace UnityEngine
         }
 
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
@@ -41,7 +40,6 @@ namespace UnityEngine.UI
             set { _color = value; }
         }
 
-        public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
     }
 
     public class MaskableGraphic : Graphic
@@ -50,16 +48,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        private float _fillAmount = 1f;
-
         public Sprite sprite { get; set; }
-
-        /// <summary>Clamped to 0..1.</summary>
-        public float fillAmount
-        {
-            get { return _fillAmount; }
-            set { _fillAmount = Mathf.Clamp01(value); }
-        }
     }
 
     public class Selectable : MonoBehaviour
