@@ -7,10 +7,6 @@ namespace UnityEngine
     public enum FFTWindow
     {
         Rectangular,
-        Triangle,
-        Hamming,
-        Hanning,
-        Blackman,
         BlackmanHarris
     }
 
@@ -180,24 +176,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The Blackman-Harris window (four cosine terms), or none.</summary>
         private static double Window(FFTWindow window, int i, int n)
         {
-            double t = n > 1 ? (double)i / (n - 1) : 0.0;
-            switch (window)
-            {
-                case FFTWindow.Triangle: return 1 - Math.Abs(2 * t - 1);
-                case FFTWindow.Hamming: return Cosines(t, 0.54, 0.46, 0, 0);
-                case FFTWindow.Hanning: return Cosines(t, 0.5, 0.5, 0, 0);
-                case FFTWindow.Blackman: return Cosines(t, 0.42, 0.5, 0.08, 0);
-                case FFTWindow.BlackmanHarris: return Cosines(t, 0.35875, 0.48829, 0.14128, 0.01168);
-                default: return 1.0;
-            }
-        }
-
-        private static double Cosines(double t, double a0, double a1, double a2, double a3)
-        {
-            double w = 2 * Math.PI * t;
-            return a0 - a1 * Math.Cos(w) + a2 * Math.Cos(2 * w) - a3 * Math.Cos(3 * w);
+            if (window != FFTWindow.BlackmanHarris) return 1.0;
+            double w = 2 * Math.PI * (n > 1 ? (double)i / (n - 1) : 0.0);
+            return 0.35875 - 0.48829 * Math.Cos(w) + 0.14128 * Math.Cos(2 * w) - 0.01168 * Math.Cos(3 * w);
         }
     }
 }

@@ -155,20 +155,10 @@ namespace UnityEngine
             return default(T);
         }
 
-        /// <summary>An active object by name, or by a path of names from a root ("a/b").</summary>
+        /// <summary>The first active object of that name.</summary>
         public static GameObject Find(string name)
         {
-            foreach (var go in Engine.Objects())
-            {
-                if (!go.activeInHierarchy) continue;
-                if (go.name == name) return go;
-                if (name.Contains("/") && go.transform.parent == null)
-                {
-                    var found = go.transform.Find(name.Substring(name.IndexOf('/') + 1));
-                    if (name.StartsWith(go.name + "/") && found != null && found.gameObject.activeInHierarchy) return found.gameObject;
-                }
-            }
-            return null;
+            return Engine.Objects().FirstOrDefault(go => go.activeInHierarchy && go.name == name);
         }
     }
 

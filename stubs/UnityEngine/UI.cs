@@ -23,8 +23,6 @@ namespace UnityEngine
             get { return _alpha; }
             set { _alpha = Mathf.Clamp01(value); }
         }
-
-        public bool interactable { get; set; } = true;
     }
 }
 
@@ -53,21 +51,6 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        public bool interactable { get; set; } = true;
-
-        /// <summary>False when this or any CanvasGroup on it or its parents is not interactable.</summary>
-        public bool IsInteractable()
-        {
-            if (!interactable) return false;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
-                {
-                    if (group.enabled && !group.interactable) return false;
-                }
-            }
-            return true;
-        }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -81,7 +64,7 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (isActiveAndEnabled && IsInteractable()) onClick.Invoke();
+            if (isActiveAndEnabled) onClick.Invoke();
         }
     }
 
@@ -158,7 +141,7 @@ namespace UnityEngine.UI
         /// </summary>
         public virtual void OnDrag(PointerEventData eventData)
         {
-            if (!isActiveAndEnabled || !IsInteractable()) return;
+            if (!isActiveAndEnabled) return;
             if (Clamp(_dragValue) != _value) _dragValue = _value;
             float lo = Mathf.Min(_minValue, _maxValue), hi = Mathf.Max(_minValue, _maxValue);
             _dragValue = Mathf.Clamp(_dragValue + eventData.delta.x / Width() * (_maxValue - _minValue), lo, hi);
