@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -12,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J9: the survey of release builds, posting through a loopback proxy.</summary>
+    /// <summary>J9: the survey of release builds, posting through a loopback proxy; plain frames after Submit.</summary>
     public class SurveyTests : LevelTest, IDisposable
     {
         private readonly IWebProxy _proxy = HttpClient.DefaultProxy;
@@ -56,17 +55,6 @@ namespace Tests
             return int.Parse(request.Substring(start, request.IndexOf('\r', start) - start));
         }
 
-        /// <summary>Runs frames until the Game scene is back (the post runs on real time).</summary>
-        private static bool BackInGame()
-        {
-            for (var clock = Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 20; System.Threading.Thread.Sleep(1))
-            {
-                Engine.Frame();
-                if (SceneManager.GetActiveScene().name == "Game") return true;
-            }
-            return false;
-        }
-
         [Fact]
         public void NextLeadsToTheSurveyWhichPostsAndReturns()
         {
@@ -81,12 +69,12 @@ namespace Tests
             Assert.Equal("2", Text("FunValue"));
             Click("SubmitButton");
             Assert.Equal("SENDING...", Text("SubmitText"));
-            Assert.True(BackInGame());
+            Wait(0.1f);
+            Assert.Equal("Game", SceneManager.GetActiveScene().name);
             Assert.True(answered.Wait(5000));
             Assert.StartsWith("POST http://feedback.example/AeroEffect/SubmitFeedback ", answered.Result);
             Assert.Contains("\r\n\r\nDifficulty=8&Fun=2&LevelNumber=3&StageNumber=1&LevelTime=" + seconds + "&DeviceId=" + Uri.EscapeDataString(SystemInfo.deviceUniqueIdentifier) + "&Version=0.7.1", answered.Result);
             Assert.True(Logged("Server responded: thanks"));
-            Wait(0.1f);
             Assert.Equal("1-4", Level.LevelName);
             Assert.Equal("1,4", PlayerPrefs.GetString("LastLevel"));
             Assert.True(Active("GameUi"));
@@ -99,9 +87,8 @@ namespace Tests
             FallOntoGoal(1, 3);
             Click("NextButton");
             Click("SubmitButton");
-            Assert.True(BackInGame());
-            Assert.True(Logged("Server returned error: "));
             Wait(0.1f);
+            Assert.True(Logged("Server returned error: "));
             Assert.Equal("1-4", Level.LevelName);
 
             FallOntoGoal(1, 10);

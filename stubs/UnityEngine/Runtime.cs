@@ -243,7 +243,7 @@ namespace UnityEngine
     /// <summary>Posts the form (url-encoded) over HTTP at once; yield it in a coroutine to wait.</summary>
     public class WWW
     {
-        private readonly Task _request;
+        internal readonly Task _request;
 
         public WWW(string url, WWWForm form)
         {
