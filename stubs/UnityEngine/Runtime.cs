@@ -265,7 +265,6 @@ namespace UnityEngine
             });
         }
 
-        public bool isDone { get { return _request.IsCompleted; } }
         public string error { get; private set; }
         public string text { get; private set; }
     }
