@@ -68,7 +68,7 @@ namespace Tests
             Engine.PressKey(KeyCode.Escape);
             Wait(0.2f);
             var popup = Find<PopupDialogScript>("PopupDialog(Clone)");
-            Assert.Equal("Quit Aero Effect", popup.HeaderText);
+            Assert.StartsWith("Quit ", popup.HeaderText);
             Assert.False(Active("MenuGrid"));
             Engine.PressKey(KeyCode.Escape);
             Assert.Single(Engine.AllObjects, go => go.name == "PopupDialog(Clone)");

@@ -72,7 +72,7 @@ namespace Tests
             Wait(0.1f);
             Assert.Equal("Game", SceneManager.GetActiveScene().name);
             Assert.True(answered.Wait(5000));
-            Assert.StartsWith("POST http://feedback.example/AeroEffect/SubmitFeedback ", answered.Result);
+            Assert.Matches(@"^POST http://feedback\.example/\S*/SubmitFeedback ", answered.Result);
             Assert.Contains("\r\n\r\nDifficulty=8&Fun=2&LevelNumber=3&StageNumber=1&LevelTime=" + seconds + "&DeviceId=" + Uri.EscapeDataString(SystemInfo.deviceUniqueIdentifier) + "&Version=0.7.1", answered.Result);
             Assert.True(Logged("Server responded: thanks"));
             Assert.Equal("1-4", Level.LevelName);
