@@ -37,6 +37,7 @@ namespace DG.Tweening
     public abstract class Tween
     {
         internal bool Killed;
+        internal bool Started;
         internal bool Independent;
         internal float Delay;
         internal float Duration;
@@ -94,7 +95,6 @@ namespace DG.Tweening
     public static class DOTween
     {
         private static readonly List<Tween> _tweens = new List<Tween>();
-        private static readonly HashSet<Tween> _started = new HashSet<Tween>();
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
@@ -140,7 +140,6 @@ namespace DG.Tweening
                 }
             }
             _tweens.RemoveAll(t => t.Killed);
-            _started.RemoveWhere(t => t.Killed);
         }
 
         private static void Advance(Tween tween, float step)
@@ -151,7 +150,11 @@ namespace DG.Tweening
                 if (tween.Delay > 0f) return;
                 step = -tween.Delay;
             }
-            if (_started.Add(tween)) tween.Begin();
+            if (!tween.Started)
+            {
+                tween.Started = true;
+                tween.Begin();
+            }
             tween.Elapsed += step;
             float loops = tween.Duration > 0f ? tween.Elapsed / tween.Duration : float.MaxValue;
             if (loops >= tween.Loops)
@@ -170,7 +173,6 @@ namespace DG.Tweening
         internal static void Clear()
         {
             _tweens.Clear();
-            _started.Clear();
         }
     }
 
