@@ -158,7 +158,7 @@ namespace UnityEngine
         /// <summary>The first active object of that name.</summary>
         public static GameObject Find(string name)
         {
-            return Engine.Objects().FirstOrDefault(go => go.activeInHierarchy && go.name == name);
+            return Engine.AllObjects.FirstOrDefault(go => go.name == name);
         }
     }
 

@@ -27,8 +27,6 @@ namespace UnityEngine
 
         public void SetPixel(int x, int y, Color color) { _pixels[Index(x, y)] = color; }
 
-
-
         public void Apply()
         {
         }

@@ -37,7 +37,6 @@ namespace UnityEngine.UI
             get { return _color; }
             set { _color = value; }
         }
-
     }
 
     public class MaskableGraphic : Graphic
