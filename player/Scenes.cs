@@ -268,16 +268,17 @@ namespace GliderPlayer
             var cubeCamera = Build.Object("CubeCamera", page.transform, 0f, 0f, -10f).AddComponent<Camera>();
             var content = Build.Text("PageContent", page.transform, string.Empty, 0f, -200f, 900f, 1000f);
             content.gameObject.AddComponent<LinkTextScript>();
+            var download = Build.Button("DownloadButton", page.transform, "DOWNLOAD", null, 0f, 350f);
             var about = Build.Add<AboutPageScript>(page,
                 "_cubeSceneCamera", cubeCamera,
                 "_cubeTargetY", 2f,
-                "_downloadButton", Build.Button("DownloadButton", page.transform, "DOWNLOAD", null, 0f, 350f).gameObject,
+                "_downloadButton", download.gameObject,
                 "_pageContent", content,
                 "_pageIcon", Build.Image("PageIcon", page.transform, Color.white, 0f, 600f, 500f, 100f),
                 "_pageName", Build.Text("PageName", page.transform, string.Empty, 0f, 600f),
                 "_screenshotCubeParent", Build.Object("CubeParent", page.transform).transform,
                 "_screenshotCubePrefab", Engine.Prefab(GameResources.ScreenshotCube));
-            page.transform.Find("DownloadButton").GetComponent<Button>().onClick.AddListener(about.OnDownloadButtonClicked);
+            download.onClick.AddListener(about.OnDownloadButtonClicked);
             Build.Button("PrevPage", page.transform, "<", about.OnPreviousPageButtonClicked, -400f, 600f);
             Build.Button("NextPage", page.transform, ">", about.OnNextPageButtonClicked, 400f, 600f);
             return about;
