@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Level;
-using Assets.Scripts.Player;
 using Assets.Scripts.Ui;
 using GliderPlayer;
 using UnityEngine;
@@ -11,11 +10,9 @@ using Xunit;
 namespace Tests
 {
     /// <summary>J14-J18: level parts placed in a level prefab, as a designer would, with the wing falling through them.</summary>
-    public class PartsTests : GameTest
+    public class PartsTests : LevelTest
     {
         private Transform _level;
-
-        private static WingScript Wing { get { return LevelScript.Instance.Wing; } }
 
         /// <summary>Plays level 1-1 built from a level block holding the parts place puts in it.</summary>
         private void PlayWith(Action<Transform> place)

@@ -16,7 +16,7 @@ namespace Tests
     /// <summary>Helpers for the tests that play a level.</summary>
     public abstract class LevelTest : GameTest
     {
-        protected LevelTest(bool development) : base(development)
+        protected LevelTest(bool development = true) : base(development)
         {
         }
 
@@ -48,8 +48,6 @@ namespace Tests
     /// <summary>J6-J8, J10, J12, J13: playing a level in the Game scene.</summary>
     public class PlayTests : LevelTest
     {
-        public PlayTests() : base(true) { }
-
         private static GameObject Mesh(GameObject block, string name, int layer, float y, float width = 4f)
         {
             var mesh = Build.Object(name, block.transform, 0f, y);
