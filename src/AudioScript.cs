@@ -79,7 +79,11 @@ namespace Assets.Scripts
 					// Time.timeScale, so this still runs while the game is paused.
 					DOTween.To(() => _audioMusic.volume, x => _audioMusic.volume = x, 0.0f, 0.5f).SetUpdate(true).OnComplete(() => 
 						{
-							StartMusicTrack(stage);
+							// A stop or another stage asked for during the fade cancels this one.
+							if (_stage == stage)
+							{
+								StartMusicTrack(stage);
+							}
 						});
 				}
 			}

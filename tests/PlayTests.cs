@@ -119,6 +119,12 @@ namespace Tests
             Assert.True(Active("Boost(Clone)"));
             Assert.True(Wing.Velocity.magnitude > speed + 20f);
             Assert.Equal(Wing.transform.position.y, camera.position.y);
+            // A tap, a pause, then a double tap: the late press starts the count that boosts.
+            Click("InputPanel");
+            Wait(1f);
+            Click("InputPanel");
+            Click("InputPanel");
+            Assert.Equal(3, Wing.ChevronCount);
 
             Assert.Equal(((int)Level.PlayerTime).ToString(), Text("TimeSeconds"));
             Assert.Equal("." + (int)(Level.PlayerTime * 10f) % 10, Text("TimeDecimal"));

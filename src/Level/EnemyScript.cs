@@ -64,7 +64,7 @@ namespace Assets.Scripts.Level
 
             var projectileObject = Instantiate(_projectilePrefab);
             projectileObject.transform.position = _projectileStart.position;
-            projectileObject.transform.rotation = projectileObject.transform.rotation;
+            projectileObject.transform.rotation = _projectileStart.rotation;
             var projectile = projectileObject.GetComponent<EnemyProjectileScript>();
             projectile.LifeTime = _projectileLifeTime;
             // Velocity is the fixed serialized vector in world space and ignores the spawn point's

@@ -35,9 +35,8 @@ namespace Assets.Scripts.Level
             {
                 var indices = mesh.GetTriangles(i);
 
-                // Indices come in groups of three per triangle; a short counter overflows on
-                // submeshes with over 32767 indices.
-                for (short j = 0; j < indices.Length; j += 3)
+                // Indices come in groups of three per triangle.
+                for (int j = 0; j < indices.Length; j += 3)
                 {
                     var meshVertices = new Vector3[3];
                     var meshNormals = new Vector3[3];

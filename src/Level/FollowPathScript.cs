@@ -40,13 +40,13 @@ namespace Assets.Scripts.Level
                 }
 
                 // GetNextPoint may have deactivated the object after the last point.
-                if (gameObject.activeSelf)
+                // A segment with no height is skipped here; the next step snaps to its end.
+                if (gameObject.activeSelf && _end.y != _start.y)
                 {
                     var percentage = (wingY - _start.y);
                     var normalizedDirection = (_end - _start).normalized;
 
-                    // Divides by the direction's y so the object's y tracks the wing's; a
-                    // horizontal segment divides by zero.
+                    // Divides by the direction's y so the object's y tracks the wing's.
                     transform.position = _start + normalizedDirection * (percentage / normalizedDirection.y);
                 }
             }

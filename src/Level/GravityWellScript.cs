@@ -88,6 +88,11 @@ namespace Assets.Scripts.Level
                     _throwTimer = _throwDuration;
                 }
             }
+            else
+            {
+                // Leaving the well ends the hold, so a later visit starts a new 3 seconds.
+                _catchTimer = 0;
+            }
         }
 
         private void FixedUpdate()

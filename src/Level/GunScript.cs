@@ -81,7 +81,7 @@ namespace Assets.Scripts.Level
 
             var projectileObject = Instantiate(_projectilePrefab);
             projectileObject.transform.position = _projectileStart.position;
-            projectileObject.transform.rotation = projectileObject.transform.rotation;
+            projectileObject.transform.rotation = _projectileStart.rotation;
             var projectile = projectileObject.GetComponent<EnemyProjectileScript>();
             projectile.LifeTime = _projectileLifeTime;
             // Velocity follows the muzzle's current world rotation at each shot.

@@ -38,7 +38,7 @@ namespace Assets.Scripts.Ui
 			_wing.Turning = true;
 			_clicks++;
 			// A second press within 0.75 s of the first spends a segment on a boost; a later press
-			// resets the count.
+			// starts a new count as its first press.
 			if (_clickTimer < 0.75f)
 			{
 				if (_clicks == 2)
@@ -50,7 +50,7 @@ namespace Assets.Scripts.Ui
 			}
 			else
 			{
-				_clicks = 0;
+				_clicks = 1;
 				_clickTimer = 0f;
 			}
 		}
@@ -73,9 +73,9 @@ namespace Assets.Scripts.Ui
 			_wing.Turn = _turn;
 			_wing.Straighten = _straighten;
 			// Input fades out quickly after the finger stops; at 60 fps about a third is lost each
-			// frame.
-			_turn *= 1f - Time.deltaTime * 20f;
-			_straighten *= 1f - Time.deltaTime * 20f;
+			// frame, and a frame of 50 ms or more clears it.
+			_turn *= Mathf.Clamp01(1f - Time.deltaTime * 20f);
+			_straighten *= Mathf.Clamp01(1f - Time.deltaTime * 20f);
 			if (_clicks > 0)
 			{
 				_clickTimer += Time.deltaTime;

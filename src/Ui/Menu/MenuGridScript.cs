@@ -33,7 +33,7 @@ namespace Assets.Scripts.Ui.Menu {
         /// <summary>
         /// Left edge of the scrolling text in grid columns; 14 starts it just off the right side.
         /// </summary>
-        private int _drawX = 10;
+        private int _drawX = 14;
 
         [SerializeField]
         private GridDisplayScript _gridDisplay;
