@@ -169,7 +169,7 @@ namespace Assets.Scripts.Player
 			transform.FindChild("Audio").gameObject.SetActive(false);
 		}
 
-		public void RemoveCheron(WingChevronScript chevron)
+		public void RemoveChevron(WingChevronScript chevron)
 		{
 			if (_chevrons.Contains(chevron))
 			{
@@ -203,7 +203,7 @@ namespace Assets.Scripts.Player
 				GameObject boostSystem = Instantiate(_boostParticleSystem) as GameObject;
 
 				boostSystem.transform.position = chevron.transform.position;
-				RemoveCheron(chevron);
+				RemoveChevron(chevron);
 				_rb.AddForce(-transform.right * 75f, ForceMode2D.Impulse);
 				// For one second drag is cut to a tenth; see FixedUpdate.
 				_boostTimer = 1.0f;
@@ -407,7 +407,7 @@ namespace Assets.Scripts.Player
 
 								fireworksPS.transform.position = chevron.transform.position;
 								_collisionCooldownTimer = _collisionCooldown;
-								RemoveCheron(chevron);
+								RemoveChevron(chevron);
 								_rb.AddForce(point.normal * _collisionForce, ForceMode2D.Impulse);
 							}
 						}
@@ -480,7 +480,7 @@ namespace Assets.Scripts.Player
 			{
 				if (_chevrons.Count > 0)
 				{
-					RemoveCheron(_chevrons[0]);
+					RemoveChevron(_chevrons[0]);
 				}
 			}
 			else if (Input.GetKeyDown(KeyCode.Z))

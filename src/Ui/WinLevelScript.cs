@@ -26,7 +26,7 @@ namespace Assets.Scripts.Ui
 		[SerializeField]
 		private Transform _bigChevronTimesParent;
 		private int _bonusChevronIndex;
-		private System.Collections.Generic.List<GameObject> _bonusChverons = new System.Collections.Generic.List<GameObject>();
+		private System.Collections.Generic.List<GameObject> _bonusChevrons = new System.Collections.Generic.List<GameObject>();
 		private float _bonusTimer;
 		[SerializeField]
 		private GameObject _chevronBonusPrefab;
@@ -123,7 +123,7 @@ namespace Assets.Scripts.Ui
 				chev.transform.localPosition = bonusChevronPosition;
 				chev.gameObject.SetActive(true);
 				bonusChevronPosition.x -= 40.0f;
-				_bonusChverons.Add(chev);
+				_bonusChevrons.Add(chev);
 			}
 			if (level.FloatingPixelBonus)
 			{
@@ -133,7 +133,7 @@ namespace Assets.Scripts.Ui
 				floatingPixelBonus.transform.SetParent(_endBonus.transform, false);
 				floatingPixelBonus.transform.localPosition = bonusChevronPosition;
 				floatingPixelBonus.gameObject.SetActive(true);
-				_bonusChverons.Add(floatingPixelBonus);
+				_bonusChevrons.Add(floatingPixelBonus);
 			}
 			// First bonus step waits two seconds so it lands after the fade-in.
 			_bonusTimer = 2.0f * _skipTimerMultiplier;
@@ -252,9 +252,9 @@ namespace Assets.Scripts.Ui
 					// that hands over to the big chevrons.
 					_level.Goal.GridDisplay.UseFastFadeRate();
 
-					if (_bonusChevronIndex < _bonusChverons.Count)
+					if (_bonusChevronIndex < _bonusChevrons.Count)
 					{
-						var chevronImg = _bonusChverons[_bonusChevronIndex].GetComponent<Image>();
+						var chevronImg = _bonusChevrons[_bonusChevronIndex].GetComponent<Image>();
 						var lit = chevronImg.color;
 						// Scales the colour down to a quarter while keeping it fully opaque.
 						lit *= 0.25f;

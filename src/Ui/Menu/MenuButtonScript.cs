@@ -21,7 +21,7 @@ namespace Assets.Scripts.Ui.Menu {
 
         private Vector2 _startPosition;
 
-        private RectTransform _transfrom;
+        private RectTransform _transform;
 
         public bool HideLogo {
             get { return _hideLogo; }
@@ -39,13 +39,13 @@ namespace Assets.Scripts.Ui.Menu {
 
             // SetUpdate(true) runs the tween on unscaled time, so it still moves while the menu
             // has Time.timeScale at 0.
-            DOTween.To(() => _transfrom.anchoredPosition.y, y => SetY(y), _startPosition.y, 0.25f).SetUpdate(true);
+            DOTween.To(() => _transform.anchoredPosition.y, y => SetY(y), _startPosition.y, 0.25f).SetUpdate(true);
         }
 
         public void AnimateToTop(float targetY) {
             // The page and back button appear only after the slide finishes, so the page never
             // shows over a button still in motion.
-            DOTween.To(() => _transfrom.anchoredPosition.y, y => SetY(y), targetY, 0.25f).SetUpdate(true).SetEase(Ease.OutCirc).OnComplete(() => {
+            DOTween.To(() => _transform.anchoredPosition.y, y => SetY(y), targetY, 0.25f).SetUpdate(true).SetEase(Ease.OutCirc).OnComplete(() => {
                                                                                                                                               if (_menuPage != null) {
                                                                                                                                                   _menuPage.Show();
                                                                                                                                               }
@@ -86,8 +86,8 @@ namespace Assets.Scripts.Ui.Menu {
         /// </summary>
         protected virtual void Start() {
             _canvasGroup = GetComponent<CanvasGroup>();
-            _transfrom = GetComponent<RectTransform>();
-            _startPosition = _transfrom.anchoredPosition;
+            _transform = GetComponent<RectTransform>();
+            _startPosition = _transform.anchoredPosition;
 
             var b = GetComponent<Button>();
             b.onClick.AddListener(() => { OnClicked(); });
@@ -103,7 +103,7 @@ namespace Assets.Scripts.Ui.Menu {
         /// X is pinned to the resting value, so only the vertical position animates.
         /// </summary>
         private void SetY(float y) {
-            _transfrom.anchoredPosition = new Vector2(_startPosition.x, y);
+            _transform.anchoredPosition = new Vector2(_startPosition.x, y);
         }
 
         public delegate void MenuButtonDelegate(MenuButtonScript menuButton);
