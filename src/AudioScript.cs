@@ -101,12 +101,12 @@ namespace Assets.Scripts
 				// effects log an error.
 				if (_soundEffects.ContainsKey(soundEffect))
 				{
-					var ae = _soundEffects[soundEffect];
-					if (ae != null)
+					var audioSource = _soundEffects[soundEffect];
+					if (audioSource != null)
 					{
 						// The pitch stays set on the source for later plays.
-						_soundEffects[soundEffect].pitch = pitch;
-						_soundEffects[soundEffect].Play();
+						audioSource.pitch = pitch;
+						audioSource.Play();
 					}
 				}
 				else

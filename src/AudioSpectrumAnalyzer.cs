@@ -36,18 +36,18 @@ namespace Assets.Scripts
             {
                 // Band widths grow 1, 2, 3, 5, 7… With 64 samples and 5 bands, the first four use
                 // 11 bins and the last takes 64 - 11 - 1 = 52.
-                int numBandsPerBin = currentBand * 2 - 1;
-                if (numBandsPerBin < currentBand + 1)
-                    numBandsPerBin = currentBand + 1;
+                int numBinsPerBand = currentBand * 2 - 1;
+                if (numBinsPerBand < currentBand + 1)
+                    numBinsPerBand = currentBand + 1;
 
                 if (currentBand == (_numFrequencyBands - 1))
-                    numBandsPerBin = _numSamples - currentBin - 1;
+                    numBinsPerBand = _numSamples - currentBin - 1;
 
-                numBandsPerBin = Mathf.Max(numBandsPerBin, 1);
+                numBinsPerBand = Mathf.Max(numBinsPerBand, 1);
                 float totalSampleValueForBand = 0f;
 
                 // take the max values for any bands that may be getting merged
-                for (int j = 0; j < numBandsPerBin; j++)
+                for (int j = 0; j < numBinsPerBand; j++)
                 {
                     totalSampleValueForBand += _samples[currentBin];
                     // The peak is never reset, so it is the loudest bin seen since construction,
@@ -56,7 +56,7 @@ namespace Assets.Scripts
                     currentBin++;
                 }
 
-                totalSampleValueForBand /= numBandsPerBin;
+                totalSampleValueForBand /= numBinsPerBand;
 
                 // shrink the sound intensities to the max we just got
                 if (_freqBandsMax[currentBand] > 0f)

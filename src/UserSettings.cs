@@ -246,24 +246,24 @@ namespace Assets.Scripts
 		{
 			// Matches the built name against the project's quality levels ignoring case; when
 			// nothing matches, the current level is left unchanged.
-			var qualitySettings = -1;
+			var qualityLevel = -1;
 			for (var i = 0; i < QualitySettings.names.Length; i++)
 			{
 				if (string.Compare(qualityName, QualitySettings.names[i], true) == 0)
 				{
-					qualitySettings = i;
+					qualityLevel = i;
 					break;
 				}
 			}
 
-			if (qualitySettings != -1)
+			if (qualityLevel != -1)
 			{
-				var currentQualitySettings = QualitySettings.GetQualityLevel();
+				var currentQualityLevel = QualitySettings.GetQualityLevel();
 				// Sets the level only when it differs, avoiding a needless reapply.
-				if (currentQualitySettings != qualitySettings)
+				if (currentQualityLevel != qualityLevel)
 				{
-					Debug.LogFormat("Setting Quality Level {0} (ID={1})", qualityName, qualitySettings);
-					QualitySettings.SetQualityLevel(qualitySettings);
+					Debug.LogFormat("Setting Quality Level {0} (ID={1})", qualityName, qualityLevel);
+					QualitySettings.SetQualityLevel(qualityLevel);
 				}
 			}
 		}

@@ -43,11 +43,11 @@ namespace Assets.Scripts.Level
                 // A segment with no height is skipped here; the next step snaps to its end.
                 if (gameObject.activeSelf && _end.y != _start.y)
                 {
-                    var percentage = (wingY - _start.y);
+                    var offsetY = (wingY - _start.y);
                     var normalizedDirection = (_end - _start).normalized;
 
                     // Divides by the direction's y so the object's y tracks the wing's.
-                    transform.position = _start + normalizedDirection * (percentage / normalizedDirection.y);
+                    transform.position = _start + normalizedDirection * (offsetY / normalizedDirection.y);
                 }
             }
         }

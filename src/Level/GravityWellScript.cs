@@ -49,16 +49,16 @@ namespace Assets.Scripts.Level
 
                 _caught = true;
 
-                float direction2 = 1;
+                float pullScale = 1;
                 if (_throwTimer > 0)
                 {
                     // While throwing, the push is outward at twice the pull strength.
-                    direction2 = -2;
+                    pullScale = -2;
                 }
 
                 var rb = wingCenter.Wing.GetComponent<Rigidbody2D>();
 
-                var force = _force / distance * -direction.normalized * direction2;
+                var force = _force / distance * -direction.normalized * pullScale;
                 rb.AddForceAtPosition(force, wingCenter.transform.position);
                 // Torque spins the wing by how sideways its velocity is to the line to the centre.
                 var torqueDirection = Vector3.Cross(direction.normalized, rb.velocity.normalized);

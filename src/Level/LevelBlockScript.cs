@@ -26,18 +26,18 @@ namespace Assets.Scripts.Level
 				// Each qualifying mesh on layers 9, 10 or 11 gets a shrunken inner copy with the
 				// fill material, drawn on layer 15, leaving a 0.5-unit rim of the original
 				// visible.
-				Material FillMaterial = Resources.Load("Materials/BlockFillMaterial") as Material;
+				Material fillMaterial = Resources.Load("Materials/BlockFillMaterial") as Material;
 				var meshes = GetComponentsInChildren<MeshRenderer>();
 				foreach (var mesh in meshes)
 				{
 					if (mesh.gameObject.layer == 9 || mesh.gameObject.layer == 10 || mesh.gameObject.layer == 11)
 					{
-						var BlockFillInfoScript = mesh.GetComponent<BlockFillInfoScript>();
-						if (BlockFillInfoScript == null || !BlockFillInfoScript.IgnoreFill)
+						var fillInfo = mesh.GetComponent<BlockFillInfoScript>();
+						if (fillInfo == null || !fillInfo.IgnoreFill)
 						{
 							var meshScale = mesh.transform.localScale;
 
-							if (BlockFillInfoScript == null || BlockFillInfoScript.AutoScale)
+							if (fillInfo == null || fillInfo.AutoScale)
 							{
 								meshScale.z = 1.5f;
 								mesh.transform.localScale = meshScale;
@@ -74,7 +74,7 @@ namespace Assets.Scripts.Level
 							// behind it rather than z-fighting.
 							scale.z = 1.1f;
 							clone.transform.localScale = scale;
-							clone.GetComponent<MeshRenderer>().material = FillMaterial;
+							clone.GetComponent<MeshRenderer>().material = fillMaterial;
 							clone.layer = 15;
 						}
 					}

@@ -325,10 +325,10 @@ namespace Assets.Scripts.Level
 			string levelPath = string.Format("Levels/Stage{0}/Level{1}", stage, level);
 			var levelResource = Resources.Load(levelPath) as GameObject;
 			// Throws if the resource path does not exist or lacks LevelInfoScript.
-			LevelInfoScript levelScript = levelResource.GetComponent<LevelInfoScript>();
-			EasyWalls = levelScript.EasyWalls;
-			_fogPlane.material.SetColor("_Emission", levelScript.FogColor);
-			LevelHeaderText = levelScript.LevelName;
+			LevelInfoScript levelInfo = levelResource.GetComponent<LevelInfoScript>();
+			EasyWalls = levelInfo.EasyWalls;
+			_fogPlane.material.SetColor("_Emission", levelInfo.FogColor);
+			LevelHeaderText = levelInfo.LevelName;
 			if(string.IsNullOrEmpty(LevelHeaderText))
 			{
 				LevelHeaderText = string.Format("{0}-{1}", stage, level);

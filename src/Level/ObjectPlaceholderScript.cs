@@ -11,9 +11,9 @@ namespace Assets.Scripts.Level
 		{
 			// The prefab is spawned as a child at the placeholder's origin, so moving the
 			// placeholder moves the spawned object.
-			var blockObject = Instantiate(_prefab);
-			blockObject.transform.SetParent(transform, false);
-			blockObject.transform.localPosition = Vector3.zero;
+			var spawnedObject = Instantiate(_prefab);
+			spawnedObject.transform.SetParent(transform, false);
+			spawnedObject.transform.localPosition = Vector3.zero;
 		}
 		[SerializeField] private GameObject _prefab;
 	}

@@ -28,10 +28,10 @@ namespace Assets.Scripts.Level
 
 		private WingScript GetWing(Collider2D collider)
 		{
-			WingCenterScript wingCollider = collider.GetComponent<WingCenterScript>();
-			if (wingCollider != null)
+			WingCenterScript wingCenter = collider.GetComponent<WingCenterScript>();
+			if (wingCenter != null)
 			{
-				return wingCollider.Wing;
+				return wingCenter.Wing;
 			}
 			return null;
 		}

@@ -29,12 +29,12 @@ namespace Assets.Scripts.Level
 			WingChevronScript wingChevron = other.GetComponent<WingChevronScript>();
 			if (wingChevron != null && wingChevron.Wing != null)
 			{
-				Vector3 currentForceScale = wingChevron.Wing.transform.up;
+				Vector3 wingUp = wingChevron.Wing.transform.up;
 				// The push scales with how closely the wing's up matches the column's up, and
 				// turns negative when the wing is upside down.
-				float forceScale = Vector3.Dot(transform.up, currentForceScale);
+				float forceScale = Vector3.Dot(transform.up, wingUp);
 
-				float drag = 1f;
+				float fade = 1f;
 				Vector3 point = transform.InverseTransformPoint(wingChevron.transform.position);
 				// Local y runs from -0.5 to 0.5, so this is the height through the column as 0 to
 				// 1.
@@ -43,13 +43,13 @@ namespace Assets.Scripts.Level
 				{
 					// Above _forcePercentage the push fades linearly to zero at the top; with 0.9,
 					// a height of 0.95 gives half the force.
-					drag = 1f - (percentage - _forcePercentage) / (1f - _forcePercentage);
+					fade = 1f - (percentage - _forcePercentage) / (1f - _forcePercentage);
 				}
 
 				// The force is split across segments so the total lift does not depend on how many
 				// segments the wing has.
 				float currentForceMultiplier = 1f / wingChevron.Wing.ChevronCount;
-				Vector2 force = _force * GlobalThermalForceScale * forceScale * drag * currentForceMultiplier * currentForceScale;
+				Vector2 force = _force * GlobalThermalForceScale * forceScale * fade * currentForceMultiplier * wingUp;
 				Rigidbody2D rb = wingChevron.Wing.GetComponent<Rigidbody2D>();
 				rb.AddForceAtPosition(force, wingChevron.transform.position);
 			}

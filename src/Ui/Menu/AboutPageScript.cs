@@ -371,23 +371,23 @@ namespace Assets.Scripts.Ui.Menu
             var camDistance = Mathf.Abs(_cubeSceneCamera.transform.localPosition.z);
             var camHeight = 2.0f * camDistance * Mathf.Tan(_cubeSceneCamera.fieldOfView * 0.5f * Mathf.Deg2Rad);
             var camWidth = camHeight * _cubeSceneCamera.aspect;
-            var animationZ = camWidth;
+            var animationX = camWidth;
             if (!right)
             {
-                animationZ = -animationZ;
+                animationX = -animationX;
             }
 
             // The outgoing cube is held in a local variable because the field is overwritten below
             // before the tween's callback destroys it.
             if (_screenshotCube != null)
             {
-                var temp = _screenshotCube;
+                var oldCube = _screenshotCube;
                 // SetUpdate(true) runs the tween on unscaled time, so it still plays if the game
                 // is paused with timeScale 0.
-                temp.transform.DOLocalMove(new Vector3(-animationZ, _cubeTargetY, 0), 0.5f)
+                oldCube.transform.DOLocalMove(new Vector3(-animationX, _cubeTargetY, 0), 0.5f)
                     .SetEase(Ease.OutCubic)
                     .SetUpdate(true)
-                    .OnComplete(() => Destroy(temp.gameObject));
+                    .OnComplete(() => Destroy(oldCube.gameObject));
             }
 
             // Pages without textures spawn no new cube, yet the old one still slides out, so the
@@ -405,7 +405,7 @@ namespace Assets.Scripts.Ui.Menu
                 script.LoadTextures(subPage.TextureNames);
                 // Starts one screen-width to the side and slides to the centre while the previous
                 // cube leaves on the opposite side.
-                screenshotCube.transform.localPosition = new Vector3(animationZ, _cubeTargetY, 0);
+                screenshotCube.transform.localPosition = new Vector3(animationX, _cubeTargetY, 0);
                 screenshotCube.transform.DOLocalMove(new Vector3(0, _cubeTargetY, 0), 0.5f).SetEase(Ease.OutCubic).SetUpdate(true);
 
                 _screenshotCube = script;

@@ -323,14 +323,14 @@ namespace Assets.Scripts.Ui.Menu
             }
 
             var go = Instantiate(_stageMenuPrefab);
-            var levelsMenu = go.GetComponent<StageMenuScript>();
-            var fillColor2 = fillColor;
+            var stageMenu = go.GetComponent<StageMenuScript>();
+            var buttonColor = fillColor;
             if (locked)
             {
-                fillColor2 = new Color(0.5f, 0.5f, 0.5f, 0.5f);
+                buttonColor = new Color(0.5f, 0.5f, 0.5f, 0.5f);
             }
 
-            levelsMenu.Initialize(stageNumber, fillColor2, locked);
+            stageMenu.Initialize(stageNumber, buttonColor, locked);
 
             go.transform.SetParent(this.transform, false);
 
@@ -356,11 +356,11 @@ namespace Assets.Scripts.Ui.Menu
                     .SetUpdate(true);
                 // Captured locally because _currentButtons is replaced before the slide-out
                 // finishes and destroys it.
-                var temp = _currentButtons;
-                DOTween.To(() => temp.transform.localPosition.x, x => SetX(temp.transform, x), -animationXSign * offscreenX, 0.5f)
+                var oldButtons = _currentButtons;
+                DOTween.To(() => oldButtons.transform.localPosition.x, x => SetX(oldButtons.transform, x), -animationXSign * offscreenX, 0.5f)
                     .SetEase(Ease.OutCirc)
                     .SetUpdate(true)
-                    .OnComplete(() => Destroy(temp));
+                    .OnComplete(() => Destroy(oldButtons));
             }
 
             _currentButtons = go;
