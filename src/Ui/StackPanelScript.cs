@@ -17,16 +17,15 @@ namespace Assets.Scripts.Ui
 
 		public void UpdateChildPositions()
 		{
-			var panelTransform = _rectTransform;
 			if (_horizontal)
 			{
-				var totalHeight = 0.0f;
+				var contentWidth = 0.0f;
 				var maxHeight = 0.0f;
 				var totalWidth = 0.0f;
 				var validChildren = new System.Collections.Generic.List<RectTransform>();
-				for (var i = 0; i < panelTransform.childCount; i++)
+				for (var i = 0; i < _rectTransform.childCount; i++)
 				{
-					var child = panelTransform.GetChild(i) as RectTransform;
+					var child = _rectTransform.GetChild(i) as RectTransform;
 					if (child != null && child.gameObject.activeInHierarchy)
 					{
 						totalWidth += child.rect.width + _padding;
@@ -35,33 +34,32 @@ namespace Assets.Scripts.Ui
 				}
 				// Children are centred on the panel's origin: three 100-wide children with padding
 				// 5 give a total of 315, so the first sits at -157.5.
-				var width = -(totalWidth / 2.0f);
+				var x = -(totalWidth / 2.0f);
 				foreach (var child in validChildren)
 				{
-					totalHeight += child.rect.width + _padding;
+					contentWidth += child.rect.width + _padding;
 					if (child.rect.height > maxHeight)
 						maxHeight = child.rect.height;
-					child.transform.localPosition = new Vector3(width, child.transform.localPosition.y, 0.0f);
+					child.transform.localPosition = new Vector3(x, child.transform.localPosition.y, 0.0f);
 
-					width += child.rect.width + _padding;
+					x += child.rect.width + _padding;
 				}
 				if (_fitHeightToContent)
 				{
-					var size = panelTransform.sizeDelta;
-					// Fit-to-content here sets width from the summed widths plus padding, stored
-					// in totalHeight.
-					size.x = totalHeight;
-					panelTransform.sizeDelta = size;
+					var size = _rectTransform.sizeDelta;
+					// Fit-to-content here sets width from the summed widths plus padding.
+					size.x = contentWidth;
+					_rectTransform.sizeDelta = size;
 				}
 			}
 			else
 			{
 				var maxWidth = 0.0f;
 				var totalHeight = 0.0f;
-				var height = 0.0f;
-				for (var i = 0; i < panelTransform.childCount; i++)
+				var y = 0.0f;
+				for (var i = 0; i < _rectTransform.childCount; i++)
 				{
-					var child = panelTransform.GetChild(i) as RectTransform;
+					var child = _rectTransform.GetChild(i) as RectTransform;
 					if (child != null && child.gameObject.activeInHierarchy)
 					{
 						totalHeight += child.rect.height + _padding;
@@ -69,27 +67,27 @@ namespace Assets.Scripts.Ui
 							maxWidth = child.rect.width;
 
 
-						var localHeight = height;
+						var localY = y;
 						if (_animate)
 						{
-							var delta = height - child.transform.localPosition.y;
+							var delta = y - child.transform.localPosition.y;
 							// Eases a tenth-ish of the gap per frame; delta time is capped at 0.05
 							// so a long frame moves at most half the remaining distance instead of
 							// overshooting.
-							localHeight = child.transform.localPosition.y + delta * Mathf.Clamp(Time.unscaledDeltaTime, 0.0f, 0.05f)*10.0f;
+							localY = child.transform.localPosition.y + delta * Mathf.Clamp(Time.unscaledDeltaTime, 0.0f, 0.05f)*10.0f;
 						}
-						child.transform.localPosition = new Vector3(child.transform.localPosition.x, localHeight, 0.0f);
+						child.transform.localPosition = new Vector3(child.transform.localPosition.x, localY, 0.0f);
 						// Vertical stacking grows downward from the top at y = 0, each child
 						// taking its height plus padding.
-						height -= (child.rect.height + _padding);
+						y -= (child.rect.height + _padding);
 					}
 				}
 				if (_fitHeightToContent)
 				{
-					var size = panelTransform.sizeDelta;
+					var size = _rectTransform.sizeDelta;
 					// Panel height includes one trailing padding after the last active child.
 					size.y = totalHeight;
-					panelTransform.sizeDelta = size;
+					_rectTransform.sizeDelta = size;
 				}
 			}
 		}
