@@ -119,12 +119,12 @@ namespace Assets.Scripts.Level {
             }
 
             if (_dieOnWallCollision) {
-                if (collision.collider.gameObject.layer == 11 || collision.collider.gameObject.layer == 12) {
+                if (collision.collider.gameObject.layer == Constants.Layers.Safe || collision.collider.gameObject.layer == Constants.Layers.Wall) {
                     Die();
                 }
             }
 
-            if (_dieOnHurtCollision && collision.collider.gameObject.layer == 9) {
+            if (_dieOnHurtCollision && collision.collider.gameObject.layer == Constants.Layers.Hurt) {
                 Die();
             }
         }

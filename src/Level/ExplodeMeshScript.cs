@@ -57,8 +57,8 @@ namespace Assets.Scripts.Level
                     subMesh.triangles = new[] { 0, 1, 2, 2, 1, 0 };
 
                     var gameObj = new GameObject("Triangle " + j / 3);
-                    // All pieces go on layer 8.
-                    gameObj.layer = 8;
+                    // All pieces go on the wing layer.
+                    gameObj.layer = Constants.Layers.Wing;
                     gameObj.transform.position = transform.position;
                     gameObj.transform.rotation = transform.rotation;
                     gameObj.AddComponent<MeshRenderer>().material = materials[i];

@@ -23,14 +23,14 @@ namespace Assets.Scripts.Level
 		{
 			if (_autoAdjustBlocks)
 			{
-				// Each qualifying mesh on layers 9, 10 or 11 gets a shrunken inner copy with the
-				// fill material, drawn on layer 15, leaving a 0.5-unit rim of the original
-				// visible.
+				// Each qualifying mesh on the hurt, kill or safe layer gets a shrunken inner copy
+				// with the fill material, drawn on the fill layer, leaving a 0.5-unit rim of the
+				// original visible.
 				Material fillMaterial = Resources.Load("Materials/BlockFillMaterial") as Material;
 				var meshes = GetComponentsInChildren<MeshRenderer>();
 				foreach (var mesh in meshes)
 				{
-					if (mesh.gameObject.layer == 9 || mesh.gameObject.layer == 10 || mesh.gameObject.layer == 11)
+					if (mesh.gameObject.layer == Constants.Layers.Hurt || mesh.gameObject.layer == Constants.Layers.Kill || mesh.gameObject.layer == Constants.Layers.Safe)
 					{
 						var fillInfo = mesh.GetComponent<BlockFillInfoScript>();
 						if (fillInfo == null || !fillInfo.IgnoreFill)
@@ -75,7 +75,7 @@ namespace Assets.Scripts.Level
 							scale.z = 1.1f;
 							clone.transform.localScale = scale;
 							clone.GetComponent<MeshRenderer>().material = fillMaterial;
-							clone.layer = 15;
+							clone.layer = Constants.Layers.Fill;
 						}
 					}
 				}

@@ -116,7 +116,7 @@ namespace Assets.Scripts.Level.Goal
                 {
                     // Cells outside the grid are skipped, and nothing is drawn without a font
                     // texture.
-                    if ((startX + x < 9) && (startX + x >= 0) && (startY + y < 9) && (startY + y >= 0) && (_fontTexture != null))
+                    if ((startX + x < GridSize) && (startX + x >= 0) && (startY + y < GridSize) && (startY + y >= 0) && (_fontTexture != null))
                     {
                         if (GetCharacterPixel(x, y, c))
                         {
