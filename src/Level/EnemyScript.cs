@@ -39,8 +39,6 @@ namespace Assets.Scripts.Level
 
         protected virtual void Update()
         {
-            var position = transform.position;
-
             // Without a StickyScript this enemy never fires.
             if (_stickyScript != null && _stickyScript.CurrentlyActive)
             {

@@ -41,7 +41,7 @@ namespace Assets.Scripts.Level
                     var meshVertices = new Vector3[3];
                     var meshNormals = new Vector3[3];
                     var meshUVs = new Vector2[3];
-                    for (short k = 0; k < 3; k++)
+                    for (int k = 0; k < 3; k++)
                     {
                         var currentVertIndex = indices[j + k];
                         meshVertices[k] = verts[currentVertIndex];

@@ -124,11 +124,9 @@ namespace Assets.Scripts.Level
 			Graphic[] graphics = GetComponentsInChildren<Graphic>();
 			foreach (Graphic graphic in graphics)
 			{
-				Graphic temp = graphic;
-
 				Color currentColor = graphic.color;
 				currentColor.a = 0f;
-				DOTween.To(() => temp.color, x => temp.color = x, currentColor, 0.5f)
+				DOTween.To(() => graphic.color, x => graphic.color = x, currentColor, 0.5f)
 					.OnComplete(() =>
 				{
 					gameObject.SetActive(false);
@@ -138,10 +136,9 @@ namespace Assets.Scripts.Level
 			SpriteRenderer[] spriteRenderers = GetComponentsInChildren<SpriteRenderer>();
 			foreach (SpriteRenderer spriteRenderer in spriteRenderers)
 			{
-				SpriteRenderer temp = spriteRenderer;
 				Color currentColor = spriteRenderer.color;
 				currentColor.a = 0f;
-				DOTween.To(() => temp.color, x => temp.color = x, currentColor, 0.5f)
+				DOTween.To(() => spriteRenderer.color, x => spriteRenderer.color = x, currentColor, 0.5f)
 					.OnComplete(() =>
 					{
 						gameObject.SetActive(false);

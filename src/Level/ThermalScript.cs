@@ -62,8 +62,7 @@ namespace Assets.Scripts.Level
 			// Texture tiling is set so exactly _chevrons repeats span the width, with the vertical
 			// tiling kept in proportion.
 			Vector2 textureScale = transform.localScale / 6f;
-			float scale = 0f;
-			scale = _chevrons / textureScale.x;
+			float scale = _chevrons / textureScale.x;
 			textureScale *= scale;
 			
 			_material.mainTextureScale = textureScale;

@@ -13,8 +13,8 @@ namespace Assets.Scripts.Player
 	/// </summary>
 	public class WingScript : MonoBehaviour
 	{
-		private const int DestructibleLayer = 9;
-		private const int OnlyCollideWithObstaclesLayer = 16;
+		private const int DestructibleLayer = Constants.Layers.Hurt;
+		private const int OnlyCollideWithObstaclesLayer = Constants.Layers.WingUnlit;
 
 		[SerializeField]
 		private AudioSource _audioBreak;
@@ -148,7 +148,7 @@ namespace Assets.Scripts.Player
 		{
 			int chevronCount = _chevrons.Count;
 
-			GameObject chevronClone = Instantiate(_chevronPrefab) as GameObject;
+			GameObject chevronClone = Instantiate(_chevronPrefab);
 			chevronClone.transform.SetParent(_chevronParent, false);
 			chevronClone.transform.localScale = Vector3.one;
 			chevronClone.transform.localRotation = Quaternion.identity;
@@ -200,7 +200,7 @@ namespace Assets.Scripts.Player
 				// The last segment, the rightmost, is the one spent.
 				WingChevronScript chevron = _chevrons[_chevrons.Count - 1];
 				SetTracerColor(new Color(1f, 1f, 1f, 0.5f), 1.5f);
-				GameObject boostSystem = Instantiate(_boostParticleSystem) as GameObject;
+				GameObject boostSystem = Instantiate(_boostParticleSystem);
 
 				boostSystem.transform.position = chevron.transform.position;
 				RemoveChevron(chevron);
@@ -402,7 +402,7 @@ namespace Assets.Scripts.Player
 								WingChevronScript chevron = point.otherCollider.gameObject.GetComponent<WingChevronScript>();
 
 								breaking = true;
-								GameObject fireworks = Instantiate(_explosionPrefab) as GameObject;
+								GameObject fireworks = Instantiate(_explosionPrefab);
 								ParticleSystem fireworksPS = fireworks.GetComponent<ParticleSystem>();
 
 								fireworksPS.transform.position = chevron.transform.position;

@@ -70,9 +70,9 @@ namespace Assets.Scripts.Ui
 			var form = new WWWForm();
 			form.AddField("Difficulty", (int)_sliderDifficulty.value);
 			form.AddField("Fun", (int)_sliderFun.value);
-			form.AddField("LevelNumber", Assets.Scripts.Ui.SurveyScript.LevelNumber);
-			form.AddField("StageNumber", Assets.Scripts.Ui.SurveyScript.StageNumber);
-			form.AddField("LevelTime", Assets.Scripts.Ui.SurveyScript.LevelTime);
+			form.AddField("LevelNumber", LevelNumber);
+			form.AddField("StageNumber", StageNumber);
+			form.AddField("LevelTime", LevelTime);
 			// Each submission carries the device identifier, so responses from one device can be
 			// grouped.
 			form.AddField("DeviceId", SystemInfo.deviceUniqueIdentifier);
