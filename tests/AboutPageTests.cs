@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J4: the about page, its screenshot cube, download button and credit links.</summary>
+    /// <summary>The about page, its screenshot cube, download button and credit links.</summary>
     public class AboutPageTests : GameTest
     {
         private static void OpenAbout()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J3: the level select page.</summary>
+    /// <summary>The level select page.</summary>
     public class LevelSelectTests : GameTest
     {
         private static Color Color(string level, string part) { return Find(level).transform.Find(part).GetComponent<Image>().color; }

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J5: the menu dot grid: music bars, scrolling messages and riddles, sine waves, praise.</summary>
+    /// <summary>The menu dot grid: music bars, scrolling messages and riddles, sine waves, praise.</summary>
     public class MenuGridTests : GameTest
     {
         private static MenuGridScript Grid { get { return Find<MenuGridScript>("MenuGrid"); } }

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J2: the pause menu, its header buttons and pages, and the quit popup.</summary>
+    /// <summary>The pause menu, its header buttons and pages, and the quit popup.</summary>
     public class MenuTests : GameTest
     {
         private static float Y(string name) { return ((RectTransform)Find(name).transform).anchoredPosition.y; }

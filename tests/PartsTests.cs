@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J14-J18: level parts placed in a level prefab, as a designer would, with the wing falling through them.</summary>
+    /// <summary>Level parts placed in a level prefab, as a designer would, with the wing falling through them.</summary>
     public class PartsTests : LevelTest
     {
         private Transform _level;

@@ -45,7 +45,7 @@ namespace Tests
         }
     }
 
-    /// <summary>J6-J8, J10, J12, J13: playing a level in the Game scene.</summary>
+    /// <summary>Playing a level in the Game scene.</summary>
     public class PlayTests : LevelTest
     {
         private static GameObject Mesh(GameObject block, string name, int layer, float y, float width = 4f)

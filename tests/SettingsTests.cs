@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J11: settings and progress, through Game.Load and Game.Instance.UserSettings.</summary>
+    /// <summary>Settings and progress, through Game.Load and Game.Instance.UserSettings.</summary>
     public class SettingsTests : GameTest
     {
         [Fact]

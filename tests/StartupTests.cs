@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J1: start-up through the Startup scene.</summary>
+    /// <summary>Start-up through the Startup scene.</summary>
     public class StartupTests : GameTest
     {
         [Fact]

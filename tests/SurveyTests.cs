@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J9: the survey of release builds, posting through a loopback proxy; plain frames after Submit.</summary>
+    /// <summary>The survey of release builds, posting through a loopback proxy; plain frames after Submit.</summary>
     public class SurveyTests : LevelTest, IDisposable
     {
         private readonly IWebProxy _proxy = HttpClient.DefaultProxy;
