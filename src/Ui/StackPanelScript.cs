@@ -19,7 +19,6 @@ namespace Assets.Scripts.Ui
 		{
 			if (_horizontal)
 			{
-				var contentWidth = 0.0f;
 				var maxHeight = 0.0f;
 				var totalWidth = 0.0f;
 				var validChildren = new System.Collections.Generic.List<RectTransform>();
@@ -37,7 +36,6 @@ namespace Assets.Scripts.Ui
 				var x = -(totalWidth / 2.0f);
 				foreach (var child in validChildren)
 				{
-					contentWidth += child.rect.width + _padding;
 					if (child.rect.height > maxHeight)
 						maxHeight = child.rect.height;
 					child.transform.localPosition = new Vector3(x, child.transform.localPosition.y, 0.0f);
@@ -48,7 +46,7 @@ namespace Assets.Scripts.Ui
 				{
 					var size = _rectTransform.sizeDelta;
 					// Fit-to-content here sets width from the summed widths plus padding.
-					size.x = contentWidth;
+					size.x = totalWidth;
 					_rectTransform.sizeDelta = size;
 				}
 			}
